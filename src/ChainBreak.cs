@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class ChainBreak : MonoBehaviour
+{
+    AudioSource myAudio;
+    public GameObject breakP;
+    public AudioClip[] breakSound;
+    public static bool jointBroker;
+    public static ChainBreak instance;
+
+    void Awake()
+    {
+        instance = this;
+        myAudio = GetComponent<AudioSource>();
+    }
+    private void Start()
+    {
+        jointBroker = false;
+    }
+    void OnJointBreak(float breakForce)
+    {
+        Debug.LogError("Chain Break " + gameObject.name);
+        // Static flag, so only the first break among all chains acts until a Start resets it.
+        if (jointBroker == true)
+            return;
+        Debug.LogError("OnJointBreak");
+        jointBroker = true;
+        GameObject _player = GameObject.FindGameObjectWithTag("Player");
+        GameplayControl.instance.latestPostion = _player.transform;
+        // Integer Range excludes the top, keeping the index in bounds.
+        myAudio.PlayOneShot(breakSound[UnityEngine.Random.Range(0, breakSound.Length)]);
+        // Turning it off first restarts the effect if an earlier break still shows it.
+        if (breakP.activeInHierarchy == true)
+            breakP.SetActive(false);
+        breakP.SetActive(true);
+        Invoke("TurnOff", 5f);
+        if (UnityAdsController.instance.CheckForRewardVideo())
+        {
+            Debug.Log("I am here");
+            GameplayControl.instance.CallRewardVideoPanel();
+        }
+        else
+        {
+            GameplayControl.instance.CallGameOver(3f);
+        }
+
+    }
+    void TurnOff()
+    {
+        breakP.SetActive(false);
+    }
+}
