@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Removes a speed breaker or bridge once the player is destroyDistance past it.
+/// </summary>
+public class RoadObjectDestroy : MonoBehaviour {
+	public Transform player;
+	public float destroyDistance = 20f;
+
+	void Update () {
+		if (player && player.position.z - transform.position.z > destroyDistance)
+			Destroy (gameObject);
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SoundEffect : MonoBehaviour {
+	public static SoundEffect instance;
+
+	void Awake () {
+		instance = this;
+	}
+
+	public void PlaySound()
+	{
+		GetComponent<AudioSource> ().Play ();
+	}
+}
