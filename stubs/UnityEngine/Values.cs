@@ -1,9 +1,14 @@
-// Stand-in for the Unity engine, not Unity's code: maths, time, logging, PlayerPrefs, scenes, the
-// Unity Ads SDK, and plain values where Unity would simulate (physics, audio, video, UI drawing).
+// Stand-in for the Unity engine and the Unity Ads SDK, not their code: plain values where Unity
+// would simulate, and real downloads. A bundle file is plain text, an asset name a line, naming
+// assets the host registered.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -18,14 +23,9 @@ namespace UnityEngine
 			MathF.Acos (Mathf.Clamp (Dot (from, to) / (from.magnitude * to.magnitude), -1, 1)) * 180 / MathF.PI;
 		public static Vector3 operator + (Vector3 a, Vector3 b) => new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator - (Vector3 a, Vector3 b) => new Vector3 (a.x - b.x, a.y - b.y, a.z - b.z);
-		public override string ToString () => $"({x:F1}, {y:F1}, {z:F1})";
 	}
 
-	public struct Vector4
-	{
-		public float x, y, z, w;
-		public Vector4 (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-	}
+	public struct Vector4 { public float x, y, z, w; }
 
 	public struct Quaternion
 	{
@@ -33,7 +33,7 @@ namespace UnityEngine
 		public Quaternion (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public static Quaternion identity => new Quaternion (0, 0, 0, 1);
 
-		/// <summary>Degrees, applied about z, then x, then y, as Unity does.</summary>
+		// Degrees, about z, then x, then y, as in Unity.
 		public static Quaternion Euler (float x, float y, float z) => About (0, 1, 0, y) * About (1, 0, 0, x) * About (0, 0, 1, z);
 
 		static Quaternion About (float ax, float ay, float az, float degrees)
@@ -66,7 +66,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static readonly System.Random random = new System.Random ();
-		/// <summary>The top is excluded.</summary>
 		public static int Range (int min, int max) => random.Next (min, max);
 		public static float Range (float min, float max) => min + (float)random.NextDouble () * (max - min);
 	}
@@ -76,7 +75,7 @@ namespace UnityEngine
 		public static float time, deltaTime, unscaledDeltaTime, timeScale = 1;
 	}
 
-	/// <summary>Writes to Player.log in the data folder, as Unity's player does.</summary>
+	// Writes to Player.log in the data folder, as Unity's player does.
 	public static class Debug
 	{
 		public static void Log (object message) =>
@@ -84,30 +83,21 @@ namespace UnityEngine
 		public static void LogError (object message) => Log (message);
 	}
 
-	/// <summary>Kept in PlayerPrefs.txt in the data folder, a key=value a line.</summary>
+	// Kept in PlayerPrefs.txt in the data folder, a key=value a line.
 	public static class PlayerPrefs
 	{
-		internal static string loadedFrom;
 		static Dictionary<string, int> values;
 		static string FilePath => Path.Combine (Application.persistentDataPath, "PlayerPrefs.txt");
 
-		static Dictionary<string, int> Values {
-			get {
-				if (loadedFrom != FilePath) {
-					loadedFrom = FilePath;
-					values = File.Exists (FilePath)
-						? File.ReadAllLines (FilePath).Select (l => l.Split ('=')).ToDictionary (p => p[0], p => int.Parse (p[1]))
-						: new Dictionary<string, int> ();
-				}
-				return values;
-			}
-		}
+		internal static void Load () => values = File.Exists (FilePath)
+			? File.ReadAllLines (FilePath).Select (l => l.Split ('=')).ToDictionary (p => p[0], p => int.Parse (p[1]))
+			: new ();
 
-		public static int GetInt (string key) => Values.GetValueOrDefault (key);
+		public static int GetInt (string key) => values.GetValueOrDefault (key);
 
 		public static void SetInt (string key, int value)
 		{
-			Values[key] = value;
+			values[key] = value;
 			File.WriteAllLines (FilePath, values.Select (p => p.Key + "=" + p.Value));
 		}
 	}
@@ -127,7 +117,7 @@ namespace UnityEngine
 	public class Collider : Component { public bool isTrigger; }
 	public class WheelCollider : Collider { public float motorTorque, brakeTorque, steerAngle, rpm; }
 
-	/// <summary>Lightmap data are properties, so Instantiate does not copy them, as in Unity.</summary>
+	// Properties, so Instantiate does not copy them, as in Unity.
 	public class Renderer : Component
 	{
 		public int lightmapIndex { get; set; } = -1;
@@ -171,7 +161,6 @@ namespace UnityEngine.SceneManagement
 		public string name => Host.scenes[buildIndex].name;
 	}
 
-	/// <summary>A load takes effect at the next frame.</summary>
 	public static class SceneManager
 	{
 		public static Scene GetActiveScene () => new Scene { buildIndex = Host.sceneIndex };
@@ -186,7 +175,7 @@ namespace UnityEngine.Advertisements
 
 	public class ShowOptions { public Action<ShowResult> resultCallback; }
 
-	/// <summary>Ready once initialised while the host fills ads; Show reports the host's result at once.</summary>
+	// Ready once initialised while the host fills ads; Show reports the host's result at once.
 	public static class Advertisement
 	{
 		internal static bool initialized;
@@ -200,5 +189,111 @@ namespace UnityEngine.Advertisements
 				Host.adShown = placementId;
 			showOptions?.resultCallback (ready ? Host.adResult : ShowResult.Failed);
 		}
+	}
+}
+
+namespace UnityEngine
+{
+	public class AsyncOperation
+	{
+		static readonly HttpClient http = new HttpClient ();
+		public volatile bool isDone;
+		public volatile float progress;
+		internal byte[] data;
+		internal string error;
+
+		internal AsyncOperation Fetch (string url, string savePath = null)
+		{
+			Task.Run (async () => {
+				try {
+					var response = url.StartsWith ("file:") ? null : (await http.GetAsync (url, HttpCompletionOption.ResponseHeadersRead)).EnsureSuccessStatusCode ();
+					using Stream stream = response == null ? File.OpenRead (new Uri (url).LocalPath) : await response.Content.ReadAsStreamAsync ();
+					long length = response == null ? stream.Length : response.Content.Headers.ContentLength ?? 0;
+					var received = new MemoryStream ();
+					var buffer = new byte[65536];
+					for (int count; (count = await stream.ReadAsync (buffer)) > 0; progress = length > 0 ? (float)received.Length / length : 0)
+						received.Write (buffer, 0, count);
+					data = received.ToArray ();
+					if (savePath != null) {
+						Directory.CreateDirectory (Path.GetDirectoryName (savePath));
+						string part = savePath + Guid.NewGuid ();
+						File.WriteAllBytes (part, data);
+						File.Move (part, savePath, true);
+					}
+					progress = 1;
+				} catch (Exception e) {
+					error = e.Message;
+				}
+				isDone = true;
+			});
+			return this;
+		}
+	}
+
+	// Keeps each download in a cache folder by url and version, and serves it from there.
+	public class WWW
+	{
+		readonly AsyncOperation operation = new AsyncOperation ();
+		string cachedFile;
+		AssetBundle bundle;
+
+		public static WWW LoadFromCacheOrDownload (string url, int version)
+		{
+			string key = Convert.ToHexString (SHA1.HashData (Encoding.UTF8.GetBytes (url)));
+			WWW www = new WWW { cachedFile = Path.Combine (Caching.Folder, key + "_" + version) };
+			if (File.Exists (www.cachedFile)) {
+				www.operation.progress = 1;
+				www.operation.isDone = true;
+			} else
+				www.operation.Fetch (url, www.cachedFile);
+			return www;
+		}
+
+		public bool isDone => operation.isDone;
+		public float progress => operation.progress;
+		public string error => operation.error;
+		public AssetBundle assetBundle => isDone && error == null ? bundle ??= AssetBundle.LoadFromFile (cachedFile) : null;
+	}
+
+	public static class Caching
+	{
+		public static bool compressionEnabled = true;
+		internal static string Folder => Path.Combine (Application.persistentDataPath, "Cache");
+
+		public static bool ClearCache ()
+		{
+			if (Directory.Exists (Folder))
+				Directory.Delete (Folder, true);
+			return true;
+		}
+	}
+
+	public class AssetBundle : Object
+	{
+		string[] assetNames;
+
+		public static AssetBundle LoadFromFile (string path) =>
+			File.Exists (path) ? new AssetBundle { assetNames = File.ReadAllLines (path).Where (l => l.Length > 0).ToArray () } : null;
+
+		public string[] GetAllAssetNames () => assetNames;
+
+		public T LoadAsset<T> (string name) where T : Object =>
+			assetNames.Contains (name) ? Host.assets.GetValueOrDefault (name) as T : null;
+	}
+}
+
+namespace UnityEngine.Networking
+{
+	public class DownloadHandler { public byte[] data; }
+
+	public class UnityWebRequest
+	{
+		string url;
+		readonly AsyncOperation operation = new AsyncOperation ();
+
+		public static UnityWebRequest Get (string uri) => new UnityWebRequest { url = uri };
+		public AsyncOperation Send () => operation.Fetch (url);
+		public float downloadProgress => operation.progress;
+		public DownloadHandler downloadHandler => new DownloadHandler { data = operation.data };
 	}
 }
