@@ -157,6 +157,7 @@ public class GameplayControl : MonoBehaviour {
 	{
 		menuManager.ChangeMenu(pauseMenu);
 		AudioListener.volume= 0f; // set volume accordingly 
+		Time.timeScale = 0.0000001f;
 		InterstitialAdScene.instance.ShowInterstitial ();
 	}
 	public void Resume()
