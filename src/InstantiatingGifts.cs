@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-/// Lays a gift at each point of this road piece in gift mode.
-/// </summary>
 public class InstantiatingGifts : MonoBehaviour {
 	public GameObject gift;
 	public Transform[] giftPoints;
@@ -14,9 +11,7 @@ public class InstantiatingGifts : MonoBehaviour {
 			LayGifts ();
 	}
 
-	/// <summary>
-	/// Called once the piece has moved to the front: removes the gifts still left and lays a fresh set.
-	/// </summary>
+	// Called once the piece has moved to the front.
 	public void DeleteGifts()
 	{
 		foreach (GameObject laid in gifts)

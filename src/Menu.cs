@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A panel that GameMenuManager shows and hides.
-/// </summary>
 public class Menu : MonoBehaviour {
 
 	public void Enable()

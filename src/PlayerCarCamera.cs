@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Follows the anchor on the player's car that GameplayControl hands in.
-/// </summary>
 public class PlayerCarCamera : MonoBehaviour {
 	public Transform camPosition;
 

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Removes a speed breaker or bridge once the player is destroyDistance past it.
-/// </summary>
 public class RoadObjectDestroy : MonoBehaviour {
 	public Transform player;
 	public float destroyDistance = 20f;

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Counts down on the reward panel in unscaled time, since the game is near-frozen then. At zero
-/// the reward is skipped.
-/// </summary>
+// Counts in unscaled time, since the game is near-frozen under the reward panel.
 public class StartTimer : MonoBehaviour {
 	public static StartTimer instance;
 	public bool startTimerNow;

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// The scenery bundle's road pieces. It is made in the loading scene and read in the gameplay
-/// scene, so it is kept across scene loads.
-/// </summary>
+// Made in the loading scene and read in the gameplay scene, so it is kept across scene loads.
 public class TotalEnvironments : MonoBehaviour {
 	public static TotalEnvironments instance;
 	public GameObject[] Environments;

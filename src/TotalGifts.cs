@@ -7,9 +7,6 @@ public class TotalGifts : MonoBehaviour {
 		instance = this;
 	}
 
-	/// <summary>
-	/// Counts one gift for this run and one for the saved total.
-	/// </summary>
 	public void UpdateGifts()
 	{
 		GiftEarned.instance.giftEarnedNumber++;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.Advertisements;
 
-/// <summary>
-/// Initialises the ads SDK and hands the rewarded ad's result back to the game.
-/// </summary>
 public class UnityAdsController : MonoBehaviour {
 	public static UnityAdsController instance;
 	public string gameId;
