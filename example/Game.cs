@@ -210,12 +210,3 @@ public class Game
 		(ai.wheelT_RL, ai.wheelT_RR) = (Part ("TyreRL", null), Part ("TyreRR", null));
 	}
 }
-
-static class Extensions
-{
-	public static T With<T> (this T target, Action<T> set)
-	{
-		set (target);
-		return target;
-	}
-}

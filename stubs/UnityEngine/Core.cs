@@ -326,7 +326,7 @@ namespace UnityEngine
 			return value is Object o ? copies.GetValueOrDefault (o, o) : value;
 		}
 
-		internal static T With<T> (this T target, Action<T> action)
+		public static T With<T> (this T target, Action<T> action)
 		{
 			action (target);
 			return target;
