@@ -100,6 +100,7 @@ public class BundleLoader : MonoBehaviour {
 
 		LoadingBar.fillAmount = 1f;
 		continueButton.SetActive (true);
+		checkingCache = false;
 
 		totalDownload.text = string.Empty;
 	}

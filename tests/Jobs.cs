@@ -90,6 +90,11 @@ public class Jobs
 		rest.Release (2);
 		game.Run ("online");
 		Until (game, s => s.Contains ("[continue]"));
+		game.Run ("offline");
+		game.Run ("1");
+		game.Run ("online");
+		game.Run ("1");
+		One<TotalEnvironments> ();
 	}
 
 	[Fact]
