@@ -175,6 +175,10 @@ public class BundleLoader : MonoBehaviour {
 		yield return www.Send ();
 
 		isDownload = false;
+		if (www.error != null)
+		{
+			yield break;
+		}
 
 		string filePath = Path.Combine (Application.persistentDataPath, "MyVideos.mp4");
 		File.WriteAllBytes (filePath, www.downloadHandler.data);

@@ -75,6 +75,8 @@ public class Jobs
 		Assert.Contains ("[continue]", new Game (url, data).Run ("1"));
 
 		game = new Game ("file:///no/such/bundle", data);
+		game.Run ("1");
+		game.Run ("video");
 		var log = Path.Combine (data, "Player.log");
 		Until (game, s => File.ReadAllText (log).Contains ("Failed to load"));
 	}

@@ -294,6 +294,7 @@ namespace UnityEngine.Networking
 		public static UnityWebRequest Get (string uri) => new UnityWebRequest { url = uri };
 		public AsyncOperation Send () => operation.Fetch (url);
 		public float downloadProgress => operation.progress;
+		public string error => operation.error;
 		public DownloadHandler downloadHandler => new DownloadHandler { data = operation.data };
 	}
 }
