@@ -96,7 +96,7 @@ public class BundleLoader : MonoBehaviour {
 
 		// The bundle must hold an asset named "TotalEnvironments".
 		GameObject env1 = myBundle.LoadAsset<GameObject> ("TotalEnvironments");
-		GameObject cloneEnv1 = Instantiate(env1, Vector3.zero, Quaternion.identity);
+		Instantiate(env1, Vector3.zero, Quaternion.identity);
 
 		LoadingBar.fillAmount = 1f;
 		continueButton.SetActive (true);

@@ -28,7 +28,7 @@ public class ChainBreak : MonoBehaviour
         GameObject _player = GameObject.FindGameObjectWithTag("Player");
         GameplayControl.instance.latestPostion = _player.transform;
         // Integer Range excludes the top, keeping the index in bounds.
-        myAudio.PlayOneShot(breakSound[UnityEngine.Random.Range(0, breakSound.Length)]);
+        myAudio.PlayOneShot(breakSound[Random.Range(0, breakSound.Length)]);
         // Turning it off first restarts the effect if an earlier break still shows it.
         if (breakP.activeInHierarchy == true)
             breakP.SetActive(false);

@@ -61,7 +61,7 @@ public class GameplayControl : MonoBehaviour {
     {
 
         instance = this;
-        cars = Instantiate(chainedCars[PlayerPrefs.GetInt("CurrentCar")]) as GameObject;
+        cars = Instantiate(chainedCars[PlayerPrefs.GetInt("CurrentCar")]);
 
         player = cars.transform.GetChild(0).gameObject; 
 		
@@ -82,7 +82,7 @@ public class GameplayControl : MonoBehaviour {
         // x is fixed at 1, while y and z come from latestPostion.
         Vector3 posToInitilize = new Vector3(1f, latestPostion.position.y , latestPostion.position.z ) ;
 
-        cars = Instantiate(chainedCars[PlayerPrefs.GetInt("CurrentCar")],posToInitilize,latestPostion.rotation) as GameObject;
+        cars = Instantiate(chainedCars[PlayerPrefs.GetInt("CurrentCar")],posToInitilize,latestPostion.rotation);
 		player = cars.transform.GetChild(0).gameObject; 
          carCamera.camPosition = player.transform.GetChild(4);
 		AudioListener.volume= 1f;
@@ -170,7 +170,7 @@ public class GameplayControl : MonoBehaviour {
 	public void Restart()
 	{
 		menuManager.ChangeMenu(loadingMenu);
-		SceneManager.LoadSceneAsync(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+		SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex);
 	}
 	public void Menu()
 	{
