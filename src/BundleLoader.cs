@@ -29,12 +29,12 @@ public class BundleLoader : MonoBehaviour {
 
 	private float downloadSpeed;
 	public int TotalDownloadSize;
-	private float totalTime;
+	private float startTime;
 
 	public GameObject continueButton;
 	public Image LoadingBar;
 	private bool stopDownloading;
-	private bool oneTIme;
+	private bool oneTime;
 	private bool checkingCache;
 
 	// Use this for initialization
@@ -70,15 +70,15 @@ public class BundleLoader : MonoBehaviour {
 
 			progressText.text = "No Internet Connection..";
 			stopDownloading = true;
-			oneTIme = true;
+			oneTime = true;
 		} else 
 		{
 			stopDownloading = false;
-			if (oneTIme)
+			if (oneTime)
 			{
-				// oneTIme makes a reconnect start only one new load.
+				// oneTime makes a reconnect start only one new load.
 				StartCoroutine (CheckingBundle ());
-				oneTIme = false;
+				oneTime = false;
 			}
 			Debug.Log ("Connected Again!");
 		}
@@ -95,8 +95,8 @@ public class BundleLoader : MonoBehaviour {
 		Debug.Log (myBundle.GetAllAssetNames ());
 
 		// The bundle must hold an asset named "TotalEnvironments".
-		GameObject env1 = myBundle.LoadAsset<GameObject> ("TotalEnvironments");
-		Instantiate(env1, Vector3.zero, Quaternion.identity);
+		GameObject environments = myBundle.LoadAsset<GameObject> ("TotalEnvironments");
+		Instantiate(environments, Vector3.zero, Quaternion.identity);
 
 		LoadingBar.fillAmount = 1f;
 		continueButton.SetActive (true);
@@ -129,7 +129,7 @@ public class BundleLoader : MonoBehaviour {
 
 					// TotalDownloadSize is in MB, so the factor 1000 gives KB/s. Example: progress
 					// 0.5 of 40 MB after 10 s gives 2000, which is shown as 2.0 MB/s.
-					downloadSpeed = request.progress * TotalDownloadSize / (Time.time - totalTime) * 1000;
+					downloadSpeed = request.progress * TotalDownloadSize / (Time.time - startTime) * 1000;
 					totalDownload.text = "["+ (request.progress * TotalDownloadSize).ToString ("F2") + "MB / " + TotalDownloadSize.ToString ()+ "MB]";
 
 					if (downloadSpeed < 1000) {
@@ -142,7 +142,7 @@ public class BundleLoader : MonoBehaviour {
 				{ 
 					// Keeps moving the start time while nothing has arrived, so the speed counts
 					// only active downloading.
-					totalTime = Time.time;
+					startTime = Time.time;
 				}
 			}
 			yield return null;

@@ -10,7 +10,7 @@ public class CarAI : MonoBehaviour
     public float maxTorqueAllowed, minTorqueAllowed;
     public float maxSpeedAllowed, minSpeedAllowed;
     public static CarAI instance;
-    float value_X;
+    float laneX;
     float maxSpeed;
     float motorTorque;
 
@@ -18,7 +18,7 @@ public class CarAI : MonoBehaviour
     void Start()
     {
         // Lane x the car steers back to.
-        value_X = transform.position.x;
+        laneX = transform.position.x;
         maxSpeed = minSpeedAllowed;
         motorTorque = minTorqueAllowed;
         // Until the first call at 10 s, the car keeps the minimum speed and torque.
@@ -73,7 +73,7 @@ public class CarAI : MonoBehaviour
     {
         // Aims at a point 10 units ahead in world z on the starting lane x, so the road must run
         // along +z.
-        Vector3 targetDirection = new Vector3(value_X, transform.position.y, transform.position.z + 10.0f);
+        Vector3 targetDirection = new Vector3(laneX, transform.position.y, transform.position.z + 10.0f);
         targetDirection -= transform.position;
         float steerAngle = Vector3.Angle(transform.forward, targetDirection);
         // Limits steering to 30 degrees either way.

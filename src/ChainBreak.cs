@@ -5,7 +5,7 @@ public class ChainBreak : MonoBehaviour
     AudioSource myAudio;
     public GameObject breakP;
     public AudioClip[] breakSound;
-    public static bool jointBroker;
+    public static bool jointBroken;
     public static ChainBreak instance;
 
     void Awake()
@@ -15,18 +15,18 @@ public class ChainBreak : MonoBehaviour
     }
     private void Start()
     {
-        jointBroker = false;
+        jointBroken = false;
     }
     void OnJointBreak(float breakForce)
     {
         Debug.LogError("Chain Break " + gameObject.name);
         // Static flag, so only the first break among all chains acts until a Start resets it.
-        if (jointBroker == true)
+        if (jointBroken == true)
             return;
         Debug.LogError("OnJointBreak");
-        jointBroker = true;
-        GameObject _player = GameObject.FindGameObjectWithTag("Player");
-        GameplayControl.instance.latestPostion = _player.transform;
+        jointBroken = true;
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        GameplayControl.instance.latestPostion = player.transform;
         // Integer Range excludes the top, keeping the index in bounds.
         myAudio.PlayOneShot(breakSound[Random.Range(0, breakSound.Length)]);
         // Turning it off first restarts the effect if an earlier break still shows it.

@@ -48,13 +48,13 @@ public class EnvironmentHandler : MonoBehaviour {
 		if (assignLightmap) {
 			// Lightmap data is read from the prefab's renderers and copied by index onto each
 			// copy, so the copies must list their renderers in the same order.
-			Renderer[] queue = prefab.GetComponentsInChildren<Renderer> ();
-			int[] previousLightmapIndex = new int[queue.Length];
-			Vector4[] previousOffset = new Vector4[queue.Length];
+			Renderer[] renderers = prefab.GetComponentsInChildren<Renderer> ();
+			int[] previousLightmapIndex = new int[renderers.Length];
+			Vector4[] previousOffset = new Vector4[renderers.Length];
 
-			for (int i = 0; i < queue.Length; i++) {
-				previousLightmapIndex [i] = queue [i].lightmapIndex;
-				previousOffset [i] = queue [i].lightmapScaleOffset;
+			for (int i = 0; i < renderers.Length; i++) {
+				previousLightmapIndex [i] = renderers [i].lightmapIndex;
+				previousOffset [i] = renderers [i].lightmapScaleOffset;
 			}
 			GameObject newEnvironment;
 			for (int i = 1; i < startingPieces + 1; i++) {
@@ -63,10 +63,10 @@ public class EnvironmentHandler : MonoBehaviour {
 				environment [i] = newEnvironment;
 				environment [i].name = "Environment" + i;
 
-				queue = newEnvironment.GetComponentsInChildren<Renderer> ();
+				renderers = newEnvironment.GetComponentsInChildren<Renderer> ();
 				for (int j = 0; j < previousLightmapIndex.Length; j++) {
-					queue [j].lightmapIndex = previousLightmapIndex [j];
-					queue [j].lightmapScaleOffset = previousOffset [j];
+					renderers [j].lightmapIndex = previousLightmapIndex [j];
+					renderers [j].lightmapScaleOffset = previousOffset [j];
 				}
 				newEnvironment.SetActive (true);
 			}

@@ -88,7 +88,7 @@ public class GameplayControl : MonoBehaviour {
 		AudioListener.volume= 1f;
 		Time.timeScale = 1f;
 	    // This is a static flag, so it must be reset for the new car.
-	    ChainBreak.jointBroker = false;
+	    ChainBreak.jointBroken = false;
 		gameOver = false;
 
 		if(PlayerPrefs.GetInt("SelectedMode") == 1)
