@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
-public class Jobs
+public class GameTests
 {
 	readonly string data = Directory.CreateTempSubdirectory ().FullName;
 	static readonly string bundle = new Uri (Path.Combine (AppContext.BaseDirectory, "bundle.txt")).AbsoluteUri;
